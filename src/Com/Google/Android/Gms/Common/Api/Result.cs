@@ -1,0 +1,9 @@
+using Com.Google.Android.Gms.Common;
+
+namespace Com.Google.Android.Gms.Common.Api
+{
+	public interface Result
+	{
+		Status getStatus();
+	}
+}
