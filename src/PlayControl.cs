@@ -624,7 +624,7 @@ public class PlayControl : MonoBehaviour
 
         SceneLoader.LoadScene("Scenes/GameOver");
 
-        gameCenter.PostScore(score);
+        gameCenter.PostScore(score, false);
     }
 
     bool IsTouchRelease
