@@ -55,7 +55,7 @@ public class InterstitialAd
 /// <summary>The video rewards when it ends, and closes on a later frame, as the SDK does.</summary>
 public class RewardBasedVideoAd
 {
-    public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
+    public static RewardBasedVideoAd Instance { get; internal set; } = new RewardBasedVideoAd();
     bool loaded;
     public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
     public event EventHandler<Reward> OnAdRewarded;
