@@ -26,7 +26,7 @@ public static class Scenes
             BuyBallButton buy = Add<BuyBallButton>(g, "index", i, "color", colors[i], "price", 200 * i,
                 "theLock", Label(Make("Lock", 0, -40, g.transform), (200 * i).ToString()).gameObject,
                 "highlight", Label(Make("Highlight", 0, 40, g.transform), "SELECTED").gameObject,
-                "ball", Make("Image", 0, 0, g.transform).AddComponent<Image>());
+                "ball", Add<Image>(Make("Image", 0, 0, g.transform), "color", colors[i]));
             Button(g, buy.OnClick);
         }
 
