@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
+using System.Collections;
 
 public class ContinuePlaying : MonoBehaviour
 {
@@ -103,9 +104,9 @@ public class ContinuePlaying : MonoBehaviour
 
     public void Continue()
     {
-        Time.timeScale = 0.0f;
         if(Singleton<Admob>.Instance.IsVideoLoaded)
         {
+            Time.timeScale = 0.0f;
             Singleton<Admob>.Instance.ShowVideo();
         }
         
@@ -121,7 +122,13 @@ public class ContinuePlaying : MonoBehaviour
     void OnVideoClosed(object obj, EventArgs eventArgs)
     {
         Debug.Log("OnVideoClosed");
-        rewarded = false;
+        StartCoroutine(OnViewed());
+    }
+
+    // Admob raises the reward a frame after it comes, so the close waits a frame for it.
+    IEnumerator OnViewed()
+    {
+        yield return null;
         viewed = true;
     }
 }

@@ -131,6 +131,7 @@ public class PlayControl : MonoBehaviour
         SpawnBall();
 
         StartCoroutine(OnStartNewGame());
+        SetCountBall();
     }
 
     bool LoadSave()

@@ -52,7 +52,7 @@ public class InterstitialAd
     }
 }
 
-/// <summary>The video rewards when it ends, and closes on a later frame, as the SDK does.</summary>
+/// <summary>The video rewards when it ends, and the player closes it at once.</summary>
 public class RewardBasedVideoAd
 {
     public static RewardBasedVideoAd Instance { get; internal set; } = new RewardBasedVideoAd();
@@ -68,7 +68,10 @@ public class RewardBasedVideoAd
     {
         loaded = false;
         Debug.Log("Ad: reward video shown");
-        Engine.Later(1, () => OnAdRewarded?.Invoke(this, new Reward { Type = "ball", Amount = 1 }));
-        Engine.Later(1.5f, () => OnAdClosed?.Invoke(this, EventArgs.Empty));
+        Engine.Later(1, () =>
+        {
+            OnAdRewarded?.Invoke(this, new Reward { Type = "ball", Amount = 1 });
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        });
     }
 }

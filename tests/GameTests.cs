@@ -228,7 +228,9 @@ public class GameTests
     [Fact]
     public void OnTimeUpTheSaveIsClearedAndTheMenuShows()
     {
+        Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
         GameOver();
+        Host.Click("Continue");
         Host.Wait(7.5f);
         Assert.Null(GameObject.Find("Replay"));
         Host.Wait(3);
