@@ -28,7 +28,7 @@ public class OnceTimeItem: BoomItem
 	/// Raised at most once per item, on the first ball contact; later contacts skip it.
 	/// </summary>
 	public Item.ActionCompleted onActive;
-	bool isActived = false;
+	bool isActivated = false;
 	
 	protected virtual void OnTouchBall(Ball ball)
 	{
@@ -43,9 +43,9 @@ public class OnceTimeItem: BoomItem
 		switch (collision.tag)
 		{
 			case "Ball":
-				if(!isActived)
+				if(!isActivated)
 				{
-					isActived=true;
+					isActivated=true;
 					
 					if (onActive != null)
 					{

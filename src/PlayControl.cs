@@ -178,15 +178,15 @@ public class PlayControl : MonoBehaviour
                         newitem = SpawnBlock(col, blackholeitem, 0);
                         break;
                     case "Navigator":
-                        Navigator newigator = null;
+                        Navigator navigator = null;
                         foreach (Item item in blockPrefabs)
                         {
                             if (item is Navigator)
                             {
-                                newigator = (Navigator)item;
+                                navigator = (Navigator)item;
                             }
                         }
-                        newitem = SpawnBlock(col, newigator, 0);
+                        newitem = SpawnBlock(col, navigator, 0);
                         break;
                 }
 
@@ -472,12 +472,12 @@ public class PlayControl : MonoBehaviour
 
     Item SpawnBlock(int col, Item prefab, int value)
     {
-        Item bigColGameObject = blockPrefabs[col];
-        Item block = Instantiate(prefab, bigColGameObject.transform.position, prefab.transform.rotation, bigColGameObject.transform.parent);
+        Item colPrefab = blockPrefabs[col];
+        Item block = Instantiate(prefab, colPrefab.transform.position, prefab.transform.rotation, colPrefab.transform.parent);
         blocks.Add(block);
         block.col = col;
-        block.distance = bigColGameObject.distance;
-        block.PosStart = bigColGameObject.transform.position;
+        block.distance = colPrefab.distance;
+        block.PosStart = colPrefab.transform.position;
         block.gameObject.SetActive(true);
         block.onMoveDownCompleted = OnBlockMoveDownComplete;
         block.onBoom = OnBlockRemoved;
