@@ -158,7 +158,7 @@ public class PlayControl : MonoBehaviour
                 {
                     case "Block":
                         JSONNode index = block["index"];
-                        newitem = SpawnBlock(col, blockPrefabs[index], (int)block["Value"].AsInt);
+                        newitem = SpawnBlock(col, blockPrefabs[index], block["Value"].AsInt);
                         break;
                     case "BallGold":
                         newitem = SpawnBlock(col, ballGoldPrefab, 0);
@@ -266,12 +266,10 @@ public class PlayControl : MonoBehaviour
                 isReady = false;
                 shootTime = Time.time;
                 Vector2 velocity = GetVelocity(touchPosUp);
-                Ball ball = null;
                 for (int i = 0; i < balls.Count; ++i)
                 {
                     ++ballMovingCount;
-                    ball = balls[i];
-                    ball.Shoot(velocity, 0.1f * i, 0.1f);
+                    balls[i].Shoot(velocity, 0.1f * i, 0.1f);
                 }
 
                 balls.Clear();
@@ -444,7 +442,6 @@ public class PlayControl : MonoBehaviour
         blockDats.Add(dropIndex[1], ballGoldPrefab);
         for (int i = 2; i < blockCount; ++i)
         {
-            Item block = blockPrefabs[dropIndex[i]];
             Item b = blockPrefabs[Random.Range(0, blockPrefabs.Length)];
             blockDats.Add(dropIndex[i], b);
         }
@@ -557,14 +554,11 @@ public class PlayControl : MonoBehaviour
 
     void OnCollectGold(Item item)
     {
-        BallGold gold = (BallGold)item;
-
         ++collectedGold;
     }
 
     void OnCollectedGold(Item item)
     {
-        BallGold gold = (BallGold)item;
         userBalls.text = (userGold + collectedGold).ToString();
     }
 

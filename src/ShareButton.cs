@@ -41,9 +41,8 @@ public class ShareButton : MonoBehaviour
 
     public Sprite LoadNewSprite(string FilePath, float PixelsPerUnit = 100.0f)
     {
-        Sprite NewSprite = new Sprite();
         Texture2D SpriteTexture = LoadTexture(FilePath);
-        NewSprite = Sprite.Create(SpriteTexture, new Rect(0, 0, SpriteTexture.width, SpriteTexture.height), new Vector2(0, 0), PixelsPerUnit);
+        Sprite NewSprite = Sprite.Create(SpriteTexture, new Rect(0, 0, SpriteTexture.width, SpriteTexture.height), new Vector2(0, 0), PixelsPerUnit);
         return NewSprite;
     }
 
